@@ -38,6 +38,7 @@ namespace WelvaRio.Bussiness
             {
                 //正向交易
                 int totalSaleCount = 0;
+                Dictionary<string, int> saleCounts = new Dictionary<string, int>();
                 foreach (var item in req.goodsList)
                 {
                     if (item.saleCount <= 0)
@@ -52,13 +53,15 @@ namespace WelvaRio.Bussiness
                         return false;
                     }
 
-                    // Each line is checked against current stock on its own, so the same box
-                    // listed twice can pass even if the combined count exceeds stock.
-                    if (item.saleCount > res.canSaleCount)
+                    // Lines for one box are added up, so together they cannot exceed its stock.
+                    int count;
+                    saleCounts.TryGetValue(item.boxCode, out count);
+                    if (count + item.saleCount > res.canSaleCount)
                     {
                         msg = ErrorMsg.E2002("本笔销售数量大于此箱码库存数量");
                         return false;
                     }
+                    saleCounts[item.boxCode] = count + item.saleCount;
                     totalSaleCount += item.saleCount;
                 }
 
