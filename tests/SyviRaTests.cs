@@ -43,7 +43,7 @@ namespace WelvaRio.Tests
             Assert.Equal("E2001 箱码参数为空", Query(Store, "", 0));
             Assert.Equal("E2002 此箱码不存在", Query(Store, "no" + box, 0));
             Assert.Equal("E2002 此箱码非本门店数据", Query(Store + 1, box, 0));
-            Assert.Equal("E2002 此箱码对应商品不正确", Query(Store, box, spId - 1));
+            Assert.Equal("E2002 此箱码对应商品不正确", Query(Store, box, spId + 1));
         }
 
         [Fact]
