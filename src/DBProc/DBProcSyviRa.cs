@@ -191,15 +191,18 @@ namespace WelvaRio.DBProc
 
                     oParaValue = new object();
                     sSql.Length = 0;
-                    // Stock is read after the update so the log row stores the new balance; 0 is
-                    // logged if the row cannot be read.
-                    sSql.Append($@"select KCXS  from MTSPXMKCZZ WHERE MTSPXM= :MTSPXM ");
+                    // Stock and product are read after the update so the log row stores the new
+                    // balance and the box's own product, even for a line with spId 0; 0 and the
+                    // line's spId are logged if the row cannot be read.
+                    sSql.Append($@"select KCXS,SP_ID  from MTSPXMKCZZ WHERE MTSPXM= :MTSPXM ");
                     oParaValue = new SingleValueParameters<string>(item.boxCode);
                     DataTable dt = DbHelper.SelectAll(sSql.ToString(), oParaValue);
                     int kcxs = 0;
+                    int spId = item.spId;
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         kcxs = DbUtils.GetInt(dt.Rows[0]["KCXS"]);
+                        spId = DbUtils.GetInt(dt.Rows[0]["SP_ID"]);
                     }
 
                     sSql.Length = 0;
@@ -220,7 +223,7 @@ namespace WelvaRio.DBProc
                     // Log time is the local clock, not the database time; type 5 marks POS rows
                     // for both sales and reversals.
                     oParaValue = new StockChangeLogParameters<string, DateTime, int, int, int, int, string, string, int, int, int>
-                            (item.boxCode, DateTime.Now,item.deptId, req.fdbh, item.spId, 5, djlxmc, req.sktno, req.jlbh,
+                            (item.boxCode, DateTime.Now,item.deptId, req.fdbh, spId, 5, djlxmc, req.sktno, req.jlbh,
                             xsxs, kcxs);
 
                     if (DbHelper.InsertOrUpdateSql(sSql.ToString(), oParaValue) != 1)
