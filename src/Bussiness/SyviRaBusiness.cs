@@ -75,8 +75,8 @@ namespace WelvaRio.Bussiness
             else if (req.tradeType == (int)TradeType.TT_REVERSAL)
             {
                 //反冲交易查询
-                List<SyviRaItem> Mtothem = new List<SyviRaItem>();
-                if (!DBProcSyviRa.QueryBill(req.sktno, req.jlbh, out Mtothem, out exMsg))
+                List<SyviRaItem> billItems = new List<SyviRaItem>();
+                if (!DBProcSyviRa.QueryBill(req.sktno, req.jlbh, out billItems, out exMsg))
                 {
                     msg = ErrorMsg.E2002(exMsg);
                     return false;
@@ -84,7 +84,7 @@ namespace WelvaRio.Bussiness
 
                 //按箱码汇总原交易剩余可冲正数量
                 Dictionary<string, int> billCounts = new Dictionary<string, int>();
-                foreach (var billItem in Mtothem)
+                foreach (var billItem in billItems)
                 {
                     string key = billItem.boxCode ?? string.Empty;
                     int count;
