@@ -1,6 +1,7 @@
 using CommonService.Utils.Common;
 using CommonService.Utils.Db;
 using WelvaRio.Data;
+using WelvaRio.Bussiness;
 using System.Collections.Generic;
 using System;
 using System.Data;
@@ -166,7 +167,7 @@ namespace WelvaRio.DBProc
                 {
                     sSql.Length = 0;
                     object oParaValue = new object();
-                    if (req.tradeType == 0)
+                    if (req.tradeType == (int)TradeType.TT_SALE)
                     {
                         // Sale: sold count rises and sellable stock falls by saleCount, e.g. KCXS
                         // 10, sale 3 gives KCXS 7, XSXS +3.
@@ -214,7 +215,7 @@ namespace WelvaRio.DBProc
                     // XSXS per box gives the net sold.
                     int xsxs = item.saleCount;
                     string djlxmc = "POS销售";
-                    if (req.tradeType == 1)
+                    if (req.tradeType == (int)TradeType.TT_REVERSAL)
                     {
                         xsxs = -xsxs;
                         djlxmc = "POS销售冲正";

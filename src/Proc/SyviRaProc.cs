@@ -74,7 +74,7 @@ namespace WelvaRio.Proc
 
             // Only 0 (sale) and 1 (reversal) pass; the business and database layers branch on
             // exactly these two values.
-            if (req.tradeType!=0&&req.tradeType!=1)
+            if (req.tradeType!=(int)TradeType.TT_SALE&&req.tradeType!=(int)TradeType.TT_REVERSAL)
             {
                 msgInfo = ErrorMsg.E2001("交易类型错误");
                 return false;
