@@ -75,7 +75,7 @@ namespace WelvaRio.Bussiness
             else if (req.tradeType == (int)TradeType.TT_REVERSAL)
             {
                 //反冲交易查询
-                List<SyviRaItem> billItems = new List<SyviRaItem>();
+                List<SyviRaItem> billItems;
                 if (!DBProcSyviRa.QueryBill(req.sktno, req.jlbh, out billItems, out exMsg))
                 {
                     msg = ErrorMsg.E2002(exMsg);

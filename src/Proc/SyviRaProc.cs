@@ -35,7 +35,7 @@ namespace WelvaRio.Proc
                 msgInfo = ErrorMsg.E2001("箱码参数为空");
                 return false;
             }
-            R_QueryBoxCode res = new R_QueryBoxCode();
+            R_QueryBoxCode res;
             bool ret = SyviRaBusiness.QueryBoxCode(req, out res, out msgInfo);
             if (ret)
             {
@@ -80,8 +80,7 @@ namespace WelvaRio.Proc
                 return false;
             }
 
-            bool ret = SyviRaBusiness.SaveBoxCode(req, out msgInfo);       
-            return ret;
+            return SyviRaBusiness.SaveBoxCode(req, out msgInfo);
 
         }
 
