@@ -1,7 +1,7 @@
 namespace WelvaRio
 {
     /// <summary>
-    /// Empty class with no members; nothing in the shown code refers to it.
+    /// Empty class with no members; nothing in this module refers to it.
     /// </summary>
     public class SaleModule
     {
